@@ -180,18 +180,18 @@ namespace Library
 			// Everything is drawn into a bitmap first, so the screen receives the finished image
 			// in one copy.
 			Bitmap image			= new Bitmap(cx, cy);
-			Graphics globe			= Graphics.FromImage(image);
+			Graphics graphics		= Graphics.FromImage(image);
 
 			if(Application.RenderWithVisualStyles) {
 				if(Enabled) {
-					TextBoxRenderer.DrawTextBox(globe, ClientRectangle, System.Windows.Forms.VisualStyles.TextBoxState.Normal);
+					TextBoxRenderer.DrawTextBox(graphics, ClientRectangle, System.Windows.Forms.VisualStyles.TextBoxState.Normal);
 					}
 				else {
-					ControlPaint.DrawBorder(globe, ClientRectangle, Color.FromKnownColor(KnownColor.InactiveCaption), ButtonBorderStyle.Solid);
+					ControlPaint.DrawBorder(graphics, ClientRectangle, Color.FromKnownColor(KnownColor.InactiveCaption), ButtonBorderStyle.Solid);
 					}
 				}
 			else {
-				ControlPaint.DrawBorder3D(globe, 0, 0, cx, cy, Border3DStyle.Sunken, Border3DSide.All);
+				ControlPaint.DrawBorder3D(graphics, 0, 0, cx, cy, Border3DStyle.Sunken, Border3DSide.All);
 
 				Color fill = Color.FromKnownColor(KnownColor.Control);
 				if(Enabled) fill = Color.FromKnownColor(KnownColor.Window);
@@ -199,7 +199,7 @@ namespace Library
 				SolidBrush backBrush = new SolidBrush(fill);
 				// Only the classic style needs this fill; the visual-style renderer already paints
 				// the background.
-				globe.FillRectangle(backBrush, hot_text);
+				graphics.FillRectangle(backBrush, hot_text);
 				backBrush.Dispose();
 				}
 
@@ -213,7 +213,7 @@ namespace Library
 						buttonState = System.Windows.Forms.VisualStyles.ComboBoxState.Normal;
 						}
 					}
-				ComboBoxRenderer.DrawDropDownButton(globe, hot_push, buttonState);
+				ComboBoxRenderer.DrawDropDownButton(graphics, hot_push, buttonState);
 				}
 			else {
 				ButtonState buttonState = ButtonState.Inactive;
@@ -225,10 +225,10 @@ namespace Library
 						buttonState = ButtonState.Normal;
 						}
 					}
-				ControlPaint.DrawComboButton(globe, hot_push, buttonState);
+				ControlPaint.DrawComboButton(graphics, hot_push, buttonState);
 				}
 
-			globe.Dispose();
+			graphics.Dispose();
 			e.Graphics.DrawImage(image, 0, 0);
 			image.Dispose();
 			}
