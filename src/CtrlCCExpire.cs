@@ -325,19 +325,19 @@ namespace Library
 			int wbar	= SystemInformation.VerticalScrollBarWidth;
 			// With Font.Height 13, border 1 and scroll-bar width 17, the height is 1+19+1=21. A
 			// width of 100 gives cx 81 and a text box 77 wide at (3,4).
-			int hebit	= Font.Height + 6;
+			int hedit	= Font.Height + 6;
 
 			int xborder = SystemInformation.BorderSize.Width;
 			int yborder = SystemInformation.BorderSize.Height;
 
 			int wpad	= xborder + wbar + xborder;
-			int hpad	= yborder + hebit + yborder;
+			int hpad	= yborder + hedit + yborder;
 
 			// The height is always forced; the width keeps at least 4 pixels for the text area.
 			ClientSize = new Size(System.Math.Max(wpad+4, ClientSize.Width), hpad);
 
 			int cx = ClientSize.Width  - wpad;
-			int cy = hebit;
+			int cy = hedit;
 
 			if(cx > 0) {
 				int cx1 = cx - 4;
@@ -350,7 +350,7 @@ namespace Library
 				}
 
 			hot_text = new Rectangle(xborder,       yborder, cx,   cy      );
-			hot_push = new Rectangle(xborder + cx,  yborder, wbar, hebit   );
+			hot_push = new Rectangle(xborder + cx,  yborder, wbar, hedit   );
 
 			DisplayDraw();
 			}
